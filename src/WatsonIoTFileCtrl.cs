@@ -1,0 +1,12 @@
+namespace CaoProvIBMWatsonIoTPlatform
+{
+    /// <summary>
+    /// Has no members yet.
+    /// </summary>
+    public class WatsonIoTFileCtrl
+    {
+        public WatsonIoTFileCtrl()
+        {
+        }
+    }
+}
