@@ -107,8 +107,7 @@ namespace IBMWIoTP
             if (qos > 0)
             {
                 id = this.NextPacketId();
-                body.WriteByte((byte)(id >> 8));
-                body.WriteByte((byte)id);
+                WriteUInt16(body, id);
             }
             byte[] payload = Encoding.UTF8.GetBytes(data);
             body.Write(payload, 0, payload.Length);
@@ -137,8 +136,7 @@ namespace IBMWIoTP
         {
             MemoryStream body = new MemoryStream();
             int id = this.NextPacketId();
-            body.WriteByte((byte)(id >> 8));
-            body.WriteByte((byte)id);
+            WriteUInt16(body, id);
             WriteString(body, "iot-2/cmd/" + command + "/fmt/" + format);
             body.WriteByte((byte)qos);
             this.Send(0x82, body);
@@ -162,7 +160,7 @@ namespace IBMWIoTP
                 {
                     int type;
                     byte[] body = this.ReadPacket(out type);
-                    int id = (body.Length >= 2) ? ((body[0] << 8) | body[1]) : 0;
+                    int id = (body.Length >= 2) ? ReadUInt16(body, 0) : 0;
                     switch (type & 0xF0)
                     {
                         case 0x30:
@@ -196,22 +194,16 @@ namespace IBMWIoTP
         private void ReceivePublish(int type, byte[] body)
         {
             int qos = (type >> 1) & 3;
-            int length = (body[0] << 8) | body[1];
+            int length = ReadUInt16(body, 0);
             string[] levels = Encoding.UTF8.GetString(body, 2, length).Split('/');
             int offset = 2 + length;
-            int id = 0;
-            if (qos > 0)
-            {
-                id = (body[offset] << 8) | body[offset + 1];
-                offset += 2;
-            }
-            string data = Encoding.UTF8.GetString(body, offset, body.Length - offset);
-
             if (qos > 0)
             {
                 // PUBACK for QoS 1, PUBREC for QoS 2
-                this.SendAck((qos == 1) ? 0x40 : 0x50, id);
+                this.SendAck((qos == 1) ? 0x40 : 0x50, ReadUInt16(body, offset));
+                offset += 2;
             }
+            string data = Encoding.UTF8.GetString(body, offset, body.Length - offset);
             CommandHandler handler = this.commandCallback;
             if (handler != null && levels.Length == 5 && levels[0] == "iot-2" && levels[1] == "cmd" && levels[3] == "fmt")
             {
@@ -245,8 +237,7 @@ namespace IBMWIoTP
         private void SendAck(int header, int id)
         {
             MemoryStream body = new MemoryStream();
-            body.WriteByte((byte)(id >> 8));
-            body.WriteByte((byte)id);
+            WriteUInt16(body, id);
             this.Send(header, body);
         }
 
@@ -309,9 +300,22 @@ namespace IBMWIoTP
         private static void WriteString(MemoryStream stream, string text)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(text);
-            stream.WriteByte((byte)(bytes.Length >> 8));
-            stream.WriteByte((byte)bytes.Length);
+            WriteUInt16(stream, bytes.Length);
             stream.Write(bytes, 0, bytes.Length);
+        }
+
+        /// <summary>
+        /// MQTT's two-byte integer, most significant byte first: packet ids and string lengths.
+        /// </summary>
+        private static void WriteUInt16(MemoryStream stream, int value)
+        {
+            stream.WriteByte((byte)(value >> 8));
+            stream.WriteByte((byte)value);
+        }
+
+        private static int ReadUInt16(byte[] bytes, int offset)
+        {
+            return (bytes[offset] << 8) | bytes[offset + 1];
         }
     }
 }
