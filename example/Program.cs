@@ -16,6 +16,8 @@ namespace Example
                 message.Number, message.Description, message.Value, message.DateTime);
 
             controller.Connect("WatsonIoT", args[0]);
+            Console.WriteLine("Variables: {0}", string.Join(", ", (string[])controller.get_VariableNames("")));
+            Console.WriteLine("@SECURITY_PROTOCOLTYPE = {0}", controller.AddVariable("@SECURITY_PROTOCOLTYPE", "").Value);
             CaoManagedProvVariableBase variable = controller.AddVariable("*", (args.Length > 1) ? args[1] : "");
             for (int i = 3; i < args.Length; i++)
             {

@@ -90,6 +90,7 @@ namespace CaoProvIBMWatsonIoTPlatform
         /// </summary>
         private void InitializeSystemVariableMap()
         {
+            AddSystemVariable(ParentObjectType.Controller, WatsonIoTDefine.SECURITY_PROTOCOLTYPE);
         }
 
 
