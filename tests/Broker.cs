@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using CaoProvIBMWatsonIoTPlatform;
+using ORiN2.ManagedCaoProvBase;
 
 namespace Tests
 {
@@ -82,13 +85,22 @@ namespace Tests
 
         public Broker()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            this.Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            this.Port = FreePort();
             this.Log = new Tool("/usr/sbin/mosquitto", "-v -p " + this.Port);
             this.Log.WaitFor(" running");
             Environment.SetEnvironmentVariable("WIOTP_BROKER", "127.0.0.1:" + this.Port);
+        }
+
+        /// <summary>
+        /// A loopback port that nothing listens on.
+        /// </summary>
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>
@@ -116,6 +128,28 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("WIOTP_BROKER", null);
             this.Log.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The CAO engine's side of a test: a controller, and the messages its OnMessage raises.
+    /// </summary>
+    public abstract class EngineTests
+    {
+        private BlockingCollection<CaoManagedProvMessageBase> _messages = new BlockingCollection<CaoManagedProvMessageBase>();
+
+        protected CaoManagedProvController _controller = new CaoManagedProvController();
+
+        protected EngineTests()
+        {
+            this._controller.OnMessage += message => this._messages.Add(message);
+        }
+
+        protected CaoManagedProvMessageBase NextMessage(int milliseconds = 5000)
+        {
+            CaoManagedProvMessageBase message;
+            this._messages.TryTake(out message, milliseconds);
+            return message;
         }
     }
 }

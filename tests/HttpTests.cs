@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Net;
-using System.Net.Sockets;
 using CaoProvIBMWatsonIoTPlatform;
 using ORiN2.ManagedCaoProvBase;
 using WatsonIoTPlatform;
@@ -13,37 +11,24 @@ namespace Tests
     /// The HTTP jobs (Protocol=3), driven as the example drives the controller, against the
     /// platform's stand-in, which the provider reaches as its proxy.
     /// </summary>
-    public class HttpTests : IDisposable
+    public class HttpTests : EngineTests, IDisposable
     {
         private const string Device = "OrgId=org1,DeviceType=robot,DeviceId=r1,Authentication=tok,Protocol=3,EventPolling=1";
         private const string Poll = "request type=robot id=r1 command=+ user=use-token-auth reply=";
 
         private int _port;
         private Platform _platform;
-        private BlockingCollection<CaoManagedProvMessageBase> _messages = new BlockingCollection<CaoManagedProvMessageBase>();
-        private CaoManagedProvController _controller = new CaoManagedProvController();
 
         public HttpTests()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            this._port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            this._port = Broker.FreePort();
             this._platform = new Platform(this._port);
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + this._port);
-            this._controller.OnMessage += message => this._messages.Add(message);
         }
 
         public void Dispose()
         {
             this._platform.Dispose();
-        }
-
-        private CaoManagedProvMessageBase NextMessage(int milliseconds = 5000)
-        {
-            CaoManagedProvMessageBase message;
-            this._messages.TryTake(out message, milliseconds);
-            return message;
         }
 
         /// <summary>

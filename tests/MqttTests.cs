@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using CaoProvIBMWatsonIoTPlatform;
 using ORiN2.ManagedCaoProvBase;
 using Xunit;
@@ -11,25 +10,15 @@ namespace Tests
     /// <summary>
     /// The MQTT jobs, driven as the example drives the controller, against mosquitto.
     /// </summary>
-    public class MqttTests : IClassFixture<Broker>
+    public class MqttTests : EngineTests, IClassFixture<Broker>
     {
         private const string Device = "OrgId=org1,DeviceType=robot,DeviceId={0},Authentication=tok";
 
         private Broker _broker;
-        private BlockingCollection<CaoManagedProvMessageBase> _messages = new BlockingCollection<CaoManagedProvMessageBase>();
-        private CaoManagedProvController _controller = new CaoManagedProvController();
 
         public MqttTests(Broker broker)
         {
             this._broker = broker;
-            this._controller.OnMessage += message => this._messages.Add(message);
-        }
-
-        private CaoManagedProvMessageBase NextMessage(int milliseconds = 5000)
-        {
-            CaoManagedProvMessageBase message;
-            this._messages.TryTake(out message, milliseconds);
-            return message;
         }
 
         [Fact]
