@@ -623,8 +623,8 @@ namespace CaoProvIBMWatsonIoTPlatform
             }
             if (string.IsNullOrEmpty(param.Port))
             {
-                // The same default port is used whichever protocol is chosen.
-                param.Port = WatsonIoTDefine.DEFAULT_PARAM_PORT_MQTT_HTTPS;
+                // Plain HTTP defaults to its own port; MQTT and HTTPS share the TLS port.
+                param.Port = (param.Protocol == WatsonIoTDefine.PROTOCOL_HTTP) ? WatsonIoTDefine.DEFAULT_PARAM_PORT_HTTP : WatsonIoTDefine.DEFAULT_PARAM_PORT_MQTT_HTTPS;
             }
             if (string.IsNullOrEmpty(param.EventDisable))
             {

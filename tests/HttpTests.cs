@@ -14,7 +14,7 @@ namespace Tests
     public class HttpTests : EngineTests, IDisposable
     {
         private const string Device = "OrgId=org1,DeviceType=robot,DeviceId=r1,Authentication=tok,Protocol=3,EventPolling=1";
-        private const string Poll = "request type=robot id=r1 command=+ user=use-token-auth reply=";
+        private const string Poll = "request port=1883 type=robot id=r1 command=+ user=use-token-auth reply=";
 
         private int _port;
         private Platform _platform;
@@ -64,9 +64,24 @@ namespace Tests
             {
                 CaoManagedProvVariableBase variable = this._controller.AddVariable("*", "");
                 variable.Value = "{\"n\":1}";
-                Assert.Equal("event type=robot id=r1 event=status content-type=application/json user=use-token-auth body={\"n\":1}", this.NextLine());
+                Assert.Equal("event port=1883 type=robot id=r1 event=status content-type=application/json user=use-token-auth body={\"n\":1}", this.NextLine());
                 variable.Value = "{\"n\":2}";
-                Assert.Equal("event type=robot id=r1 event=status content-type=application/json user=use-token-auth body={\"n\":2}", this.NextLine());
+                Assert.Equal("event port=1883 type=robot id=r1 event=status content-type=application/json user=use-token-auth body={\"n\":2}", this.NextLine());
+            }
+            finally
+            {
+                this._controller.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void PlainHttpDefaultsToPort1883()
+        {
+            this._controller.Connect("", "OrgId=org1,DeviceType=robot,DeviceId=r1,Authentication=tok,Protocol=3,@EventDisable=True");
+            try
+            {
+                this._controller.AddVariable("*", "").Value = "up";
+                Assert.StartsWith("event port=1883 ", this.NextLine());
             }
             finally
             {
@@ -104,7 +119,7 @@ namespace Tests
             try
             {
                 this._controller.AddVariable("*", "DeviceType=robot,DeviceId=r2").Value = "up";
-                Assert.Equal("event type=robot id=r2 event=status content-type=application/json user=use-token-auth body=up", this.NextLine());
+                Assert.Equal("event port=1883 type=robot id=r2 event=status content-type=application/json user=use-token-auth body=up", this.NextLine());
             }
             finally
             {

@@ -64,6 +64,9 @@ namespace WatsonIoTPlatform
             string reply = "";
             string line;
 
+            // Through a proxy the request line holds the whole URL; otherwise it is the listener's.
+            int port = new Uri(request.Url, request.RawUrl).Port;
+
             // The device posts events and command requests; the application posts commands.
             if (!match.Success || request.HttpMethod != "POST" || (application ? (events || match.Groups[6].Success) : (events == match.Groups[6].Success)))
             {
@@ -72,8 +75,8 @@ namespace WatsonIoTPlatform
             }
             else if (events)
             {
-                line = string.Format("event type={0} id={1} event={2} content-type={3} user={4} body={5}",
-                                     command[0], command[1], command[2], request.ContentType, User(request), body);
+                line = string.Format("event port={0} type={1} id={2} event={3} content-type={4} user={5} body={6}",
+                                     port, command[0], command[1], command[2], request.ContentType, User(request), body);
             }
             else if (application)
             {
@@ -94,7 +97,7 @@ namespace WatsonIoTPlatform
                         this._commands.RemoveAt(index);
                     }
                 }
-                line = string.Format("request type={0} id={1} command={2} user={3} reply={4}", command[0], command[1], command[2], User(request), reply);
+                line = string.Format("request port={0} type={1} id={2} command={3} user={4} reply={5}", port, command[0], command[1], command[2], User(request), reply);
             }
 
             Console.WriteLine(line);
