@@ -77,7 +77,7 @@ namespace Tests
         [Fact]
         public void PlainHttpDefaultsToPort1883()
         {
-            this._controller.Connect("", "OrgId=org1,DeviceType=robot,DeviceId=r1,Authentication=tok,Protocol=3,@EventDisable=True");
+            this._controller.Connect("", Device + ",@EventDisable=True");
             try
             {
                 this._controller.AddVariable("*", "").Value = "up";
