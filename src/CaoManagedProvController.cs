@@ -36,10 +36,10 @@ namespace CaoProvIBMWatsonIoTPlatform
         WatsonIoTMqttClientCtrl _clsMqttClient;
 
         /// <summary>
-        /// Static, so it is shared by every controller instance; the last successful connect
-        /// decides which client FinalDisconnect releases.
+        /// The protocol of this controller's connection; FinalDisconnect releases the client of
+        /// this protocol, and this controller's variables send through it.
         /// </summary>
-        public static string Protocol { get; set; }
+        public string Protocol { get; set; }
 
         // イベントフラグ
         public bool FlagOnEvent { get; set; }
@@ -344,8 +344,8 @@ namespace CaoProvIBMWatsonIoTPlatform
 
         #region ワトソン切断
         /// <summary>
-        /// Chooses the client to release by the static Protocol, so the matching client must have
-        /// been created by FinalConnect.
+        /// Chooses the client to release by this controller's Protocol, so the matching client must
+        /// have been created by FinalConnect.
         /// </summary>
         protected override void FinalDisconnect()
         {

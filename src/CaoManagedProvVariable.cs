@@ -27,8 +27,8 @@ namespace CaoProvIBMWatsonIoTPlatform
         protected override void FinalInitialize(string bstrName, string bstrOption, CaoManagedProvBase parent)
         {
             // FinalInitialize reads the variable's DeviceId, DeviceType, Format and Event options,
-            // passes them to the client of the active protocol, then accepts the variable only if
-            // its name maps to a known system or user variable, or a client exists.
+            // passes them to the client of its controller's protocol, then accepts the variable
+            // only if its name maps to a known system or user variable, or a client exists.
             try
             {
                 bool bDefaultPayLoadParams = false;
@@ -50,9 +50,13 @@ namespace CaoProvIBMWatsonIoTPlatform
 
                     // Any protocol value other than MQTT takes the HTTP branch, so HTTPS and HTTP
                     // share the same variable option handling.
-                    if (CaoManagedProvController.Protocol == WatsonIoTDefine.PROTOCOL_MQTT)
+                    CaoManagedProvController controller = (CaoManagedProvController)parent;
+                    if (controller.Protocol == WatsonIoTDefine.PROTOCOL_MQTT)
                     {
                         WatsonIoTMqttClientCtrl mqttController = WatsonIoTFactory.GetMqttClient();
+                        // The shared client still holds the options of the variable set up or
+                        // written last, so the connection's own go back first for the checks below.
+                        mqttController.SetVaribleOption(controller.DeviceId, controller.DeviceType, controller.Format, controller.Event);
                         // If either the connection's DeviceType or DeviceId is "all", the payload
                         // target is not fixed by the connection, so the client is rebuilt below
                         // with the per-variable values.
@@ -94,6 +98,7 @@ namespace CaoProvIBMWatsonIoTPlatform
                         WatsonIoTHttpClientCtrl httpController = WatsonIoTFactory.GetHttpClient();
                         // Same precedence rule as the MQTT branch; the HTTP client has no receive
                         // settings to restore.
+                        httpController.SetVaribleOption(controller.DeviceId, controller.DeviceType, controller.Format, controller.Event);
                         if (httpController.ConnectParam.DeviceType == WatsonIoTDefine.DEFAULT_PARAM_DEVICETYPE ||
                             httpController.ConnectParam.DeviceId == WatsonIoTDefine.DEFAULT_PARAM_DEVICEID)
                         {
@@ -428,7 +433,7 @@ namespace CaoProvIBMWatsonIoTPlatform
 
         /// <summary>
         /// Only Controller-level user variables can be written; the value is sent as a device event
-        /// over the active protocol.
+        /// over the controller's protocol, with this variable's options.
         /// </summary>
         private void PutUserVariableValue( object value )
         {
@@ -439,26 +444,47 @@ namespace CaoProvIBMWatsonIoTPlatform
             switch ( info.ParentObject )
             {
                 case ParentObjectType.Controller:
-                    if (CaoManagedProvController.Protocol == WatsonIoTDefine.PROTOCOL_MQTT)
+                    CaoManagedProvController controller = (CaoManagedProvController)this.Parent;
+                    if (controller.Protocol == WatsonIoTDefine.PROTOCOL_MQTT)
                     {
                         WatsonIoTErrorDefine.WriteLine("PutUserVariableValue MQTT START", null, WatsonIoTErrorDefine.FlagLL.fllvDebug);
 
                         WatsonIoTMqttClientCtrl mqttController = WatsonIoTFactory.GetMqttClient();
+                        // The shared client holds the options of the variable set up or written
+                        // last: this variable's go back on the connection's, and a change of
+                        // device needs a client for that device, as in FinalInitialize.
+                        WatsonIoTDefine.ST_CONNECT_PARAM param = mqttController.ConnectParam;
+                        mqttController.SetVaribleOption(controller.DeviceId, controller.DeviceType, controller.Format, controller.Event);
+                        mqttController.SetVaribleOption(this._option_DeviceId, this._option_DeviceType, this._option_Format, this._option_Event);
+                        if ((param.DeviceId != mqttController.ConnectParam.DeviceId) || (param.DeviceType != mqttController.ConnectParam.DeviceType))
+                        {
+                            mqttController.CreateClient();
+                            mqttController.SetReceiveSetting();
+                        }
                         // MQTT send blocks until the publish task completes, so the caller sees
                         // its failures.
                         mqttController.SendMessageSync(value).Wait();
 
                         WatsonIoTErrorDefine.WriteLine("PutUserVariableValue MQTT END", null, WatsonIoTErrorDefine.FlagLL.fllvDebug);
                     }
-                    else if (CaoManagedProvController.Protocol == WatsonIoTDefine.PROTOCOL_HTTPS || 
-                                CaoManagedProvController.Protocol == WatsonIoTDefine.PROTOCOL_HTTP)
+                    else if (controller.Protocol == WatsonIoTDefine.PROTOCOL_HTTPS || 
+                                controller.Protocol == WatsonIoTDefine.PROTOCOL_HTTP)
                     {
                         WatsonIoTErrorDefine.WriteLine("PutUserVariableValue HTTP START", null, WatsonIoTErrorDefine.FlagLL.fllvDebug);
 
                         WatsonIoTHttpClientCtrl httpController = WatsonIoTFactory.GetHttpClient();
-                        // HTTP send is not awaited; the write returns before the request finishes
-                        // and its errors do not reach the caller.
-                        httpController.SendMessageAsync(value);
+                        // Same as the MQTT branch: the post URL holds the device, so a change of
+                        // device needs a new client.
+                        WatsonIoTDefine.ST_CONNECT_PARAM param = httpController.ConnectParam;
+                        httpController.SetVaribleOption(controller.DeviceId, controller.DeviceType, controller.Format, controller.Event);
+                        httpController.SetVaribleOption(this._option_DeviceId, this._option_DeviceType, this._option_Format, this._option_Event);
+                        if ((param.DeviceId != httpController.ConnectParam.DeviceId) || (param.DeviceType != httpController.ConnectParam.DeviceType))
+                        {
+                            httpController.CreateClient();
+                        }
+                        // HTTP send blocks until the post task completes, as MQTT does, so the
+                        // caller sees its failures.
+                        httpController.SendMessageAsync(value).Wait();
 
                         WatsonIoTErrorDefine.WriteLine("PutUserVariableValue HTTP END", null, WatsonIoTErrorDefine.FlagLL.fllvDebug);
                     }

@@ -41,8 +41,9 @@ namespace CaoProvIBMWatsonIoTPlatform
                 sMsg = string.Format("{0}:{1}(0x{2:X})", sMsgBase, ex.Message, ex.HResult);
             }
 
-            // The call, with the formatting done above it, is only compiled in when DEBUG_VIEWOUT
-            // is defined.
+            // Each call, with the formatting done above it, is only compiled in when its symbol,
+            // DEBUG_LOGFILEOUT or DEBUG_VIEWOUT, is defined.
+            LogFileWriteLine(sMsg);
             LogDebugViewWriteLine(sMsg);
         }
 

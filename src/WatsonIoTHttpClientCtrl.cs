@@ -164,7 +164,7 @@ namespace CaoProvIBMWatsonIoTPlatform
         /// <summary>
         /// IOTゲートウェイへのPOST通信依頼
         /// </summary>
-        public void SendMessageAsync(object Data)
+        public Task SendMessageAsync(object Data)
         {
             WatsonIoTErrorDefine.WriteLine("SendMessage START");
 
@@ -198,11 +198,12 @@ namespace CaoProvIBMWatsonIoTPlatform
                 //送付データ
                 WatsonIoTErrorDefine.WriteLine("POST_Request Format = " + this.ConnectParam.Format + ":Data = " + obj);
 
-                // The task is not awaited, so HTTP failures thrown inside Send never reach this
-                // method's catch blocks or the caller.
+                // The task goes back to the caller, which sees the HTTP failures thrown inside
+                // Send; this method's catch blocks see only those raised before it.
                 Task task = this.Send(request);
 
                 WatsonIoTErrorDefine.WriteLine("SendMessage END");
+                return task;
             }
             catch (System.ArgumentException e)
             {

@@ -128,6 +128,26 @@ namespace Tests
         }
 
         [Fact]
+        public void EachVariablePostsWithItsOwnDeviceAndEvent()
+        {
+            this._controller.Connect("", "OrgId=org1,Authentication=tok,Protocol=3,Format=json");
+            try
+            {
+                CaoManagedProvVariableBase first = this._controller.AddVariable("*", "DeviceType=robot,DeviceId=r2,Event=e1");
+                CaoManagedProvVariableBase second = this._controller.AddVariable("*", "DeviceType=robot,DeviceId=r3,Event=e2");
+
+                first.Value = "1";
+                Assert.StartsWith("event port=1883 type=robot id=r2 event=e1 ", this.NextLine());
+                second.Value = "2";
+                Assert.StartsWith("event port=1883 type=robot id=r3 event=e2 ", this.NextLine());
+            }
+            finally
+            {
+                this._controller.Disconnect();
+            }
+        }
+
+        [Fact]
         public void DisconnectStopsPolling()
         {
             this._controller.Connect("", Device);
@@ -148,6 +168,23 @@ namespace Tests
                 CaoManagedProvVariableBase variable = this._controller.AddVariable("*", "");
                 ArgumentException error = Assert.Throws<ArgumentException>(() => variable.Value = 5);
                 Assert.Equal(WatsonIoTErrorDefine.E_ARGUMENTEXCEPTION, error.Message);
+            }
+            finally
+            {
+                this._controller.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void WritingToAPlatformThatIsDownFails()
+        {
+            this._platform.Dispose();
+            this._controller.Connect("", Device + ",@EventDisable=True");
+            try
+            {
+                CaoManagedProvVariableBase variable = this._controller.AddVariable("*", "");
+                AggregateException error = Assert.Throws<AggregateException>(() => variable.Value = "up");
+                Assert.Equal(WatsonIoTErrorDefine.E_EXCEPTION_FAILED_POST_HTTP, error.InnerException.Message);
             }
             finally
             {

@@ -104,6 +104,27 @@ namespace Tests
         }
 
         [Fact]
+        public void EachVariableSendsWithItsOwnDeviceAndEvent()
+        {
+            this._controller.Connect("", "OrgId=org1,Authentication=tok,Format=json");
+            try
+            {
+                int from = this._broker.Log.Count;
+                CaoManagedProvVariableBase first = this._controller.AddVariable("*", "DeviceType=robot,DeviceId=r2,Event=e1");
+                CaoManagedProvVariableBase second = this._controller.AddVariable("*", "DeviceType=robot,DeviceId=r3,Event=e2");
+
+                first.Value = "1";
+                Assert.Single(this._broker.Log.WaitFor("Received PUBLISH from d:org1:robot:r2 (d0, q0, r0, m0, 'iot-2/evt/e1/fmt/json'", from));
+                second.Value = "2";
+                Assert.Single(this._broker.Log.WaitFor("Received PUBLISH from d:org1:robot:r3 (d0, q0, r0, m0, 'iot-2/evt/e2/fmt/json'", from));
+            }
+            finally
+            {
+                this._controller.Disconnect();
+            }
+        }
+
+        [Fact]
         public void DisconnectLeavesTheBroker()
         {
             int from = this._broker.Log.Count;
@@ -113,6 +134,24 @@ namespace Tests
             Assert.Single(this._broker.Log.WaitFor("Client d:org1:robot:r4 disconnected", from));
             this._broker.Publish("iot-2/cmd/reboot/fmt/json", "{}");
             Assert.Null(this.NextMessage(1000));
+        }
+
+        [Fact]
+        public void DisconnectLeavesTheBrokerWhileAnotherControllerUsesHttp()
+        {
+            CaoManagedProvController http = new CaoManagedProvController();
+            int from = this._broker.Log.Count;
+            this._controller.Connect("", string.Format(Device, "r5"));
+            http.Connect("", "OrgId=org1,DeviceType=robot,DeviceId=r6,Authentication=tok,Protocol=3,@EventDisable=True");
+            try
+            {
+                this._controller.Disconnect();
+                Assert.Single(this._broker.Log.WaitFor("Client d:org1:robot:r5 disconnected", from));
+            }
+            finally
+            {
+                http.Disconnect();
+            }
         }
 
         #region The errors the code checks
