@@ -182,7 +182,7 @@ namespace CaoProvIBMWatsonIoTPlatform
 
                             //監視終了
                             //エラーメッセージを表示
-                            this._mainThreadController.ReceiveDeviceClient(1,
+                            this._mainThreadController.ReceiveDeviceClient((int)WatsonIoTDefine.MessageType.Text_Type,
                                                                                  dStrData,
                                                                                  System.DateTime.Now,
                                                                                  null);
@@ -214,7 +214,7 @@ namespace CaoProvIBMWatsonIoTPlatform
                 // stops and the error is reported to the controller.
                 dStrData = "Reception process is aborted:" + e.Message;
                 //メインコントローラーのエラーハンドリング
-                this._mainThreadController.ReceiveDeviceClient(1,
+                this._mainThreadController.ReceiveDeviceClient((int)WatsonIoTDefine.MessageType.Text_Type,
                                                                      dStrData,
                                                                      System.DateTime.Now,
                                                                      null);
@@ -224,7 +224,7 @@ namespace CaoProvIBMWatsonIoTPlatform
                 WatsonIoTErrorDefine.WriteLine("RecieveLoop", e);
                 dStrData = "Reception process is aborted:" + e.Message;
                 //メインコントローラーのエラーハンドリング
-                this._mainThreadController.ReceiveDeviceClient(1,
+                this._mainThreadController.ReceiveDeviceClient((int)WatsonIoTDefine.MessageType.Text_Type,
                                                                         dStrData,
                                                                         System.DateTime.Now,
                                                                         null);
@@ -234,7 +234,7 @@ namespace CaoProvIBMWatsonIoTPlatform
                 WatsonIoTErrorDefine.WriteLine("RecieveLoop");
                 dStrData = "Reception process is aborted:Receive Message Task END";
                 //メインコントローラーのエラーハンドリング
-                this._mainThreadController.ReceiveDeviceClient(1,
+                this._mainThreadController.ReceiveDeviceClient((int)WatsonIoTDefine.MessageType.Text_Type,
                                                                      dStrData,
                                                                      System.DateTime.Now,
                                                                      null);
@@ -244,7 +244,7 @@ namespace CaoProvIBMWatsonIoTPlatform
                 WatsonIoTErrorDefine.WriteLine("RecieveLoop", e);
                 dStrData = "Reception process is aborted:" + e.Message;
                 //メインコントローラーのエラーハンドリング
-                this._mainThreadController.ReceiveDeviceClient(1,
+                this._mainThreadController.ReceiveDeviceClient((int)WatsonIoTDefine.MessageType.Text_Type,
                                                                      dStrData,
                                                                      System.DateTime.Now,
                                                                      null);
@@ -278,28 +278,28 @@ namespace CaoProvIBMWatsonIoTPlatform
         {
             WatsonIoTErrorDefine.WriteLine("ChangeFormatToMessageType START");
 
-            // Format names are matched case-insensitively. Any unmatched name maps to File.
+            // Format names are matched case-insensitively. Any unmatched name maps to Other_Type.
             int iType = 0;
 
             if (0 == String.Compare(strFormatType, WatsonIoTDefine.MQTT_DATA_JSON, true))
             {
-                iType = (int)ParentObjectType.Controller;
+                iType = (int)WatsonIoTDefine.MessageType.Json_Type;
             }
             else if (0 == String.Compare(strFormatType, WatsonIoTDefine.MQTT_DATA_TEXT, true))
             {
-                iType = (int)ParentObjectType.Task;
+                iType = (int)WatsonIoTDefine.MessageType.Text_Type;
             }
             else if (0 == String.Compare(strFormatType, WatsonIoTDefine.MQTT_DATA_XML, true))
             {
-                iType = (int)ParentObjectType.Robot;
+                iType = (int)WatsonIoTDefine.MessageType.Xml_Type;
             }
             else if (0 == String.Compare(strFormatType, WatsonIoTDefine.MQTT_DATA_CSV, true))
             {
-                iType = (int)ParentObjectType.Extension;
+                iType = (int)WatsonIoTDefine.MessageType.Csv_Type;
             }
             else
             {
-                iType = (int)ParentObjectType.File;
+                iType = (int)WatsonIoTDefine.MessageType.Other_Type;
             }
             WatsonIoTErrorDefine.WriteLine("ChangeFormatToMessageType END");
             return iType;
