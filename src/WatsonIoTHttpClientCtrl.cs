@@ -228,7 +228,7 @@ namespace CaoProvIBMWatsonIoTPlatform
 
                 // A status code of zero means no HTTP response was received, so RestSharp's
                 // ErrorMessage holds the transport error.
-                if (0 == (int)iResponse.StatusCode)
+                if (WatsonIoTDefine.HTTP_STATUS_ERROR == (int)iResponse.StatusCode)
                 {
                     String str = iResponse.ErrorMessage;
                     WatsonIoTErrorDefine.WriteLine("Send POST_Request ErrorMessage = " + str);
