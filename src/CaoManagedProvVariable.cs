@@ -292,8 +292,6 @@ namespace CaoProvIBMWatsonIoTPlatform
         private object GetSystemVariableValue()
         {
             SystemVariableInfo info = this.GetSystemVariableInfo();
-            // nameTokens is computed but not read in this method.
-            string[] nameTokens = info.Name.ToUpper().Split( new char[] { '_' } );
             bool notImplemented = false;
             object value = null;
 
@@ -351,7 +349,6 @@ namespace CaoProvIBMWatsonIoTPlatform
             UserVariableInfo info = this.GetUserVariableInfo();
             bool notImplemented = false;
             object value = null;
-            string[] nameTokens = info.Name.ToUpper().Split( new char[] { '_' } );
 
             switch ( info.ParentObject )
             {
@@ -395,7 +392,6 @@ namespace CaoProvIBMWatsonIoTPlatform
         private void PutSystemVariableValue( object value )
         {
             SystemVariableInfo info = this.GetSystemVariableInfo();
-            string[] nameTokens = info.Name.ToUpper().Split( new char[] { '_' } );
             bool notImplemented = false;
 
             switch ( info.ParentObject )
@@ -438,7 +434,6 @@ namespace CaoProvIBMWatsonIoTPlatform
         private void PutUserVariableValue( object value )
         {
             UserVariableInfo info = this.GetUserVariableInfo();
-            string[] nameTokens = info.Name.ToUpper().Split( new char[] { '_' } );
             bool notImplemented = false;
 
             switch ( info.ParentObject )

@@ -72,8 +72,7 @@ namespace CaoProvIBMWatsonIoTPlatform
         public static void LogFileWriteLine(string sLog)
         {
             if (_sWriter == null) return;
-            DateTime time = new DateTime();
-            time = DateTime.Now;
+            DateTime time = DateTime.Now;
             // "hh" is a 12-hour clock with no AM/PM marker.
             _sWriter.WriteLine(string.Format("{0} {1}", time.ToString("hh:mm:ss.fff"), sLog));
             _sWriter.Flush();
@@ -82,8 +81,7 @@ namespace CaoProvIBMWatsonIoTPlatform
         [Conditional("DEBUG_VIEWOUT")]
         public static void LogDebugViewWriteLine(string sLog)
         {
-            DateTime time = new DateTime();
-            time = DateTime.Now;
+            DateTime time = DateTime.Now;
             Trace.WriteLine(string.Format("{0} {1}", time.ToString("hh:mm:ss.fff"), sLog));
         }
     }

@@ -109,8 +109,7 @@ namespace CaoProvIBMWatsonIoTPlatform
                                          this.ConnectParam.DeviceType + WatsonIoTDefine.POST_URL_DEVICE +
                                          this.ConnectParam.DeviceId + WatsonIoTDefine.POST_URL_EVENT);
 
-            RestSharp.RestClient client = new RestSharp.RestClient(this._postUrl);
-            this._client = client;
+            this._client = new RestSharp.RestClient(this._postUrl);
             // Basic authentication uses the fixed user name, with the connection's Authentication
             // value as the password.
             this._client.Authenticator = new RestSharp.Authenticators.HttpBasicAuthenticator(WatsonIoTDefine.SEND_MESSAGE_USERNAME, this.ConnectParam.Authentication);
@@ -152,7 +151,7 @@ namespace CaoProvIBMWatsonIoTPlatform
             }
             if (!string.IsNullOrWhiteSpace(strEvent))
             {
-                param.Event = strEvent; ;
+                param.Event = strEvent;
                 this.ConnectParam = param;
                 WatsonIoTErrorDefine.WriteLine("SetVaribleOption Event = " + this.ConnectParam.Event);
             }
@@ -230,8 +229,7 @@ namespace CaoProvIBMWatsonIoTPlatform
                 // ErrorMessage holds the transport error.
                 if (WatsonIoTDefine.HTTP_STATUS_ERROR == (int)iResponse.StatusCode)
                 {
-                    String str = iResponse.ErrorMessage;
-                    WatsonIoTErrorDefine.WriteLine("Send POST_Request ErrorMessage = " + str);
+                    WatsonIoTErrorDefine.WriteLine("Send POST_Request ErrorMessage = " + iResponse.ErrorMessage);
                 }
 
                 //リクエスト結果 レスポンス

@@ -70,7 +70,7 @@ namespace CaoProvIBMWatsonIoTPlatform
             }
             if (!string.IsNullOrWhiteSpace(strEvent))
             {
-                param.Event = strEvent; ;
+                param.Event = strEvent;
                 this.ConnectParam = param;
                 WatsonIoTErrorDefine.WriteLine("SetVaribleOption Event = " + this.ConnectParam.Event);
             }
@@ -182,7 +182,6 @@ namespace CaoProvIBMWatsonIoTPlatform
             {
                 bool bResult = true;
                 string strValue = string.Empty;
-                WatsonIoTFileCtrl fileContro = new WatsonIoTFileCtrl();
 
                 //送信データDevice_ID確認
                 if (Data is string)

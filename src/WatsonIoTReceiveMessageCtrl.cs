@@ -72,8 +72,7 @@ namespace CaoProvIBMWatsonIoTPlatform
             WatsonIoTErrorDefine.WriteLine("SetReceiveParameter SEND DATA = " + obj);
 
             //httpコネクション作成
-            RestSharp.RestClient client = new RestSharp.RestClient(strUrl);
-            this._client = client;
+            this._client = new RestSharp.RestClient(strUrl);
             this._client.Authenticator = new RestSharp.Authenticators.HttpBasicAuthenticator(WatsonIoTDefine.SEND_MESSAGE_USERNAME, strAuthen);
 
             // The request is built once and reused for every poll.
@@ -257,11 +256,8 @@ namespace CaoProvIBMWatsonIoTPlatform
         /// </summary>
         public void MqttReceiveMessage(string strCmdName, string strFormat, string strData)
         {
-            DateTime dtDate;
-            
             //OnEvent処理
-            dtDate = new DateTime();
-            dtDate = System.DateTime.Now;
+            DateTime dtDate = System.DateTime.Now;
             // The format sent by the platform in the message decides the type, not the subscribed
             // format.
             int iType = this.ChangeFormatToMessageType(WatsonIoTDefine.PROTOCOL_MQTT, strFormat);
